@@ -120,6 +120,7 @@ namespace PSWebReports
        notInstalled = 0,
        installed = 1,
        uninstalled = 2,
+       unknown = 3,
     }
 
 
@@ -138,8 +139,31 @@ namespace PSWebReports
         fullOperation,
         auditOnly,
         configurationSettings,
-        systemActivity
+        systemActivity,
+        // The home-page top/bottom reports store these in ReportParameters.ReportType, where
+        // they must match ParameterReportType.topPowerSavers and bottomPowerSavers.
+        topEnergySavers = 3,
+        bottomEnergySavers = 4,
+        // Every report type but fullOperation reads the audit data.
+        potentialSavings = auditOnly,
+        powerRestricted = auditOnly,
+        comparisonOperation = auditOnly,
+        powerPlanPower = fullOperation,
+        displayPower = auditOnly
     };
+
+    /// <summary>
+    /// The period of a dashboard widget, as its settings cookie stores it.
+    /// </summary>
+    public enum DaysFrom
+    {
+        LastOneDay = 0,
+        LastForever,
+        LastOneWeek,
+        LastOneMonth,
+        LastThreeMonth,
+        LastOneYear
+    }
 
     /// <summary>
     /// Implicit numbering from 0, so order matters if values are stored.
@@ -150,11 +174,23 @@ namespace PSWebReports
         customPowerPlan,
         customWorkstationGroup,
         customTopPowerSavers,
-        customBottomPowerSavers
+        customBottomPowerSavers,
+        customECP = customConsumptionProfile
     }
 
     public class ReportParameters
     {
+        /// <summary>
+        /// The CRT values of the report links.
+        /// </summary>
+        public enum ParameterReportType
+        {
+            customConsumptionProfile = 1,
+            customPowerPlan = 2,
+            topPowerSavers = 3,
+            bottomPowerSavers = 4
+        }
+
         public String Name { get; set; }
         public DateTime FromDate { get; set; }
         public DateTime ToDate { get; set; }

@@ -11,8 +11,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.DataVisualization.Charting;
 using System.Diagnostics;
 using System.Drawing;
-using PSWebReports.GridViewHelper;
-using WidgetHelper;
 
 namespace PSWebReports.AjaxPages
 {

@@ -1,0 +1,63 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Web;
+using Mono.Data.Sqlite;
+using Xunit;
+
+// System.Web swaps the configuration system when it is first used, and a test that reads the
+// connection string meanwhile finds none; the site tests also change the site's database.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace PSWebReports.Tests
+{
+    /// <summary>
+    /// Databases made from the schema and the sample data in temporary folders, and requests as
+    /// the pages receive them.
+    /// </summary>
+    internal static class TestDatabase
+    {
+        public static readonly string Root =
+            Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", ".."));
+
+        private static readonly Lazy<string> Shared = new Lazy<string>(() =>
+        {
+            string path = Create();
+            AppDomain.CurrentDomain.SetData("DataDirectory", Path.GetDirectoryName(path) + Path.DirectorySeparatorChar);
+            return ConfigurationManager.ConnectionStrings["connectionstring"].ConnectionString;
+        });
+
+        /// <summary>The configured connection string, pointed at the shared sample database.</summary>
+        public static string ConnectionString
+        {
+            get { return Shared.Value; }
+        }
+
+        /// <summary>A new sample database, changed by the given statements.</summary>
+        public static string Create(string changes = "")
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "pswebreports-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string path = Path.Combine(folder, "reporting.db");
+            Execute("Data Source=" + path, File.ReadAllText(Path.Combine(Root, "src", "App_Data", "schema.sql"))
+                + File.ReadAllText(Path.Combine(Root, "stubs", "sample-data.sql")) + changes);
+            return path;
+        }
+
+        public static object Execute(string connectionString, string sql)
+        {
+            using (var connection = new SqliteConnection(connectionString))
+            using (SqliteCommand command = connection.CreateCommand())
+            {
+                connection.Open();
+                command.CommandText = sql;
+                return command.ExecuteScalar();
+            }
+        }
+
+        public static HttpRequest Request(string query)
+        {
+            return new HttpRequest("ShowReport.aspx", "http://127.0.0.1/ShowReport.aspx", query);
+        }
+    }
+}
