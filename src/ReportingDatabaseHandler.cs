@@ -1054,7 +1054,7 @@ namespace PSWebReports
         /// </summary>
         private List<EnergyCostEvent> ParseEnergyCostEventDetails(SqlDataReader reader)
         {
-            Dictionary<int, EnergyCostEvent> energyCostEvents = new Dictionary<int, EnergyCostEvent>();
+            Dictionary<Tuple<int, int>, EnergyCostEvent> energyCostEvents = new Dictionary<Tuple<int, int>, EnergyCostEvent>();
             while (reader.Read())
             {
                 int startTime = (short)reader["StartTimeInMinutes"];
@@ -1062,9 +1062,8 @@ namespace PSWebReports
                 float cost = (float)reader["CostPerKwHValue"];
                 int powerCostId = (int)reader["PowerCostId"];
 
-                // Rows whose start minute times cost id give the same product are treated as the
-                // same event.
-                int id = startTime * powerCostId;
+                // Rows with the same start minute and cost id are treated as the same event.
+                Tuple<int, int> id = Tuple.Create(startTime, powerCostId);
                 if (energyCostEvents.ContainsKey(id))
                 {
                     // Day id 1 sets bit 0 and day id 3 sets bit 2. A start, a cost and days 1 and
