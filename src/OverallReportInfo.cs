@@ -127,7 +127,7 @@ namespace PSWebReports
             get
             {
                 //Energy Saved * CO2 per kWh
-                return m_totalEnergySaved * 0.00068956;
+                return GetTotalEnergySaved * 0.00068956;
             }
         }
 
@@ -135,7 +135,7 @@ namespace PSWebReports
         {
             get
             {
-                return m_totalEnergySaved * 0.00014702771855010658;
+                return GetTotalEnergySaved * 0.00014702771855010658;
             }
         }
 
@@ -143,7 +143,7 @@ namespace PSWebReports
         {
             get
             {
-                return m_totalEnergySaved * 0.0016036279069767442;
+                return GetTotalEnergySaved * 0.0016036279069767442;
             }
         }
 
@@ -151,7 +151,7 @@ namespace PSWebReports
         {
             get
             {
-                return m_totalEnergySaved * 0.0001352078431372549;
+                return GetTotalEnergySaved * 0.0001352078431372549;
             }
         }
 

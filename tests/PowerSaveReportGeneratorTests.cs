@@ -1,0 +1,78 @@
+using System;
+using System.Data;
+using System.Globalization;
+using System.Linq;
+using Xunit;
+
+namespace PSWebReports.Tests
+{
+    public class PowerSaveReportGeneratorTests
+    {
+        private static PowerSaveReportGenerator Generator(PSCustomReportType customReportType, bool fromHomePage = false)
+        {
+            string connectionString = TestDatabase.ConnectionString;
+            return new PowerSaveReportGenerator(new ReportGenerationArgs
+            {
+                FromDate = DateTime.Today.AddDays(-30),
+                ToDate = DateTime.Now,
+                ReportType = PSReportType.fullOperation,
+                ReportName = ReportingParser.GetReportName(PSReportType.fullOperation),
+                PSCustomReportType = customReportType,
+                IncludeDetailedReport = true,
+                IncludeWksName = true,
+                FromHomePage = fromHomePage,
+                NoOfWksReport = 5,
+            });
+        }
+
+        private static double Money(object value)
+        {
+            return double.Parse(value.ToString().Substring(1), CultureInfo.CurrentCulture);
+        }
+
+        [Fact]
+        public void PolicyReportCountsTheInstalledWorkstations()
+        {
+            DataSet report = Generator(PSCustomReportType.customPowerPlan).GetReportAsDataSet();
+
+            // The uninstalled workstation is left out.
+            Assert.Equal("11", report.Tables["reportSummary"].Rows[0]["NumberOfWorkstations"]);
+            DataTable policies = report.Tables["customPowerPlans"];
+            Assert.Equal(new[] { "Flat Rate", "Time Of Use", "Total" }, policies.Rows.Cast<DataRow>().Select(row => row["Name"]));
+            Assert.Equal("11", policies.Rows[2]["WorkstationCount"]);
+            Assert.Equal(11, report.Tables["IncludeDetailedReport"].Select("wksName LIKE 'WKS-%'").Length);
+        }
+
+        [Fact]
+        public void HomePageSummaryShowsTheTopBottomAndEquivalents()
+        {
+            DataSet home = Generator(PSCustomReportType.customTopPowerSavers, true).GetTopBottomReportAsDataSet();
+
+            double[] top = home.Tables["Top5Savings"].Rows.Cast<DataRow>().Select(row => Money(row["PotentialSavings"])).ToArray();
+            double[] bottom = home.Tables["Bottom5Savings"].Rows.Cast<DataRow>().Select(row => Money(row["PotentialSavings"])).ToArray();
+            Assert.Equal(5, top.Length);
+            Assert.Equal(top.OrderByDescending(savings => savings), top);
+            Assert.Equal(bottom.OrderBy(savings => savings), bottom);
+            Assert.True(top[4] >= bottom[4]);
+
+            DataRow summary = home.Tables["reportSummary"].Rows[0];
+            Assert.True(double.Parse(summary["CO2EquivalentOfEnergySaved"].ToString(), CultureInfo.CurrentCulture) > 0);
+            Assert.True(double.Parse(summary["CarsOffTheRoadEquivalentOfEnergySaved"].ToString(), CultureInfo.CurrentCulture) > 0);
+        }
+
+        [Fact]
+        public void ExportsCarryTheReportFigures()
+        {
+            string xml = Generator(PSCustomReportType.customConsumptionProfile).GetExportedReport(ExportedFileType.Xml);
+            Assert.Contains("<numberOfWorkstations>11</numberOfWorkstations>", xml);
+            Assert.Contains("<EnergyConsumptionProfiles>", xml);
+
+            string[] csv = Generator(PSCustomReportType.customConsumptionProfile).GetExportedReport(ExportedFileType.Csv).Split('\n');
+            Assert.Equal(11, csv.Count(line => line.StartsWith("WKS-", StringComparison.Ordinal)));
+            Assert.StartsWith("WKS-LON-01,Office Desktop,SRV-LONDON,", csv.First(line => line.StartsWith("WKS-LON-01", StringComparison.Ordinal)));
+
+            string text = Generator(PSCustomReportType.customBottomPowerSavers).GetExportedReport(ExportedFileType.Text);
+            Assert.Contains("WKS-LEE-04\t", text);
+        }
+    }
+}
