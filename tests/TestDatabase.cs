@@ -5,8 +5,7 @@ using System.Web;
 using Mono.Data.Sqlite;
 using Xunit;
 
-// System.Web swaps the configuration system when it is first used, and a test that reads the
-// connection string meanwhile finds none; the site tests also change the site's database.
+// The site tests change the site's database while they run.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace PSWebReports.Tests

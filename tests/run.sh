@@ -14,10 +14,13 @@ for i in $(seq 60); do
     sleep 1
 done
 
+# The runner runs from the tests' folder with their configuration: once System.Web is loaded,
+# Mono reads the connection string from the configuration of the program that runs.
 packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
 cd "$root/tests/bin"
-PS_SITE_URL="http://127.0.0.1:$port/" mono "$packages/xunit.runner.console/2.9.3/tools/net452/xunit.console.exe" \
-    PSWebReports.Tests.dll -noshadow
+cp "$packages/xunit.runner.console/2.9.3/tools/net452/"*.* .
+cp PSWebReports.Tests.dll.config xunit.console.exe.config
+PS_SITE_URL="http://127.0.0.1:$port/" mono xunit.console.exe PSWebReports.Tests.dll -noshadow -appdomains denied
 result=$?
 kill "$site"
 wait "$site"
