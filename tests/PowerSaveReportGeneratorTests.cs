@@ -10,7 +10,8 @@ namespace PSWebReports.Tests
     {
         private static PowerSaveReportGenerator Generator(PSCustomReportType customReportType, bool fromHomePage = false)
         {
-            string connectionString = TestDatabase.ConnectionString;
+            // The generator reads the configured connection string; this points it at the sample database.
+            string sampleDatabase = TestDatabase.ConnectionString;
             return new PowerSaveReportGenerator(new ReportGenerationArgs
             {
                 FromDate = DateTime.Today.AddDays(-30),
