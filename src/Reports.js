@@ -30,10 +30,14 @@ function psOpenReport(crt) {
     window.location.href = psReportUrl('ShowReport.aspx', crt);
 }
 
-// Exports the report shown on this page, or the consumption profiles from any other page.
+// Exports the report shown on this page with its own query string, or from the report choices
+// on any other page (the consumption profiles unless the query string names a report).
 function psExport() {
-    var crt = (/[?&]CRT=(\d)/.exec(window.location.search) || [null, '1'])[1];
-    window.location.href = psReportUrl('Export.aspx', crt)
+    var query = window.location.search;
+    var shown = /ShowReport\.aspx$/i.test(window.location.pathname)
+        && (/[?&]CRT=/.test(query) && /[?&]DR=/.test(query) || /[?&]HP=/.test(query));
+    var crt = (/[?&]CRT=(\d)/.exec(query) || [null, '1'])[1];
+    window.location.href = (shown ? 'Export.aspx' + query : psReportUrl('Export.aspx', crt))
         + '&FN=' + encodeURIComponent(psControl('MenuText').value)
         + '&FT=' + encodeURIComponent(psControl('DropDownList_Items').value);
 }

@@ -183,5 +183,14 @@ namespace PSWebReports.Tests
                 }
             }
         }
+
+        [Fact]
+        public void WidgetReportExportsWithItsOwnQuery()
+        {
+            Get("ShowReport.aspx?CRT=3&HP=1&WN=4");
+            HttpResponseMessage response = Send("Export.aspx?CRT=3&HP=1&WN=4&FN=top&FT=.csv");
+            Assert.Equal("\"top.csv\"", response.Content.Headers.ContentDisposition.FileName);
+            Assert.Contains("WKS-LON-01", response.Content.ReadAsStringAsync().Result);
+        }
     }
 }

@@ -10,7 +10,7 @@ mkdir -p "$root/.run"
 "$root/start.sh" "$port" > "$root/.run/test-site.log" 2>&1 &
 site=$!
 for i in $(seq 60); do
-    curl -s -o /dev/null "http://127.0.0.1:$port/Oops.aspx" && break
+    curl -sf -o /dev/null "http://127.0.0.1:$port/Oops.aspx" && break
     sleep 1
 done
 
