@@ -1,6 +1,7 @@
 using System;
 using System.Configuration;
 using System.Data.SqlClient;
+using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -36,10 +37,15 @@ namespace PSWebReports {
                         if(positions.Contains("-1")) {
                             positions = "";
                         }
+                        // So is a layout with fewer than three '&'-separated entries, or with
+                        // anything but digits in the four places after a column's ':'.
+                        columnsPosn = positions.Split('&');
+                        if(columnsPosn.Length < 3 || columnsPosn.Take(3).Any(column =>
+                            column.Substring(column.IndexOf(':') + 1).Take(4).Any(digit => digit < '0' || digit > '9'))) {
+                            positions = "";
+                        }
                         if(positions != "") {
-                            // Exactly three entries are read, so a non-empty layout with fewer
-                            // than three '&' parts throws an index error here.
-                            columnsPosn = positions.Split('&');
+                            // Only the first three entries are read.
                             for(int i = 0; i < 3; i++) {
                                 // Takes the text after the first ':'; with no ':' IndexOf gives
                                 // -1, so the whole entry is used. For "c1:052" the widgets are 0,

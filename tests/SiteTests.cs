@@ -85,6 +85,13 @@ namespace PSWebReports.Tests
             string layout = Get("HomePage.aspx", "WODR=" + Uri.EscapeDataString("c1:0&c2:1&c3:"));
             Assert.Equal(1, Count(layout, "contentpageurl="));
             Assert.Contains("AjaxPages/OverallSavings.aspx", layout);
+
+            // A layout with fewer than three entries, or with a column that is not all digits, gives
+            // the default layout.
+            foreach (string broken in new[] { "c1:01", "c1:0&c2:x1&c3:" })
+            {
+                Assert.Equal(5, Count(Get("HomePage.aspx", "WODR=" + Uri.EscapeDataString(broken)), "contentpageurl="));
+            }
         }
 
         [Fact]
