@@ -154,11 +154,12 @@ namespace PSWebReports
             } while (dayOfWeek != StartDayOfWeek);
 
             // After the wrap, dayOfWeek is back at the start day. That day's first slot was built
-            // before any later day had been seen, so it is now given the cost left over from the
-            // end of the week.
+            // before any later day had been seen, so unless an event at minute 0 set its cost, it
+            // is now given the cost left over from the end of the week.
             DaysOfTheWeek CurWeekDay = (DaysOfTheWeek)((int)Math.Pow(2, dayOfWeek));
-            reportDayCostTimeSlots.UpdateFirstEventPowerCostId(CurWeekDay,
-                                                               LastUsedPowerCostId, LastUsedPowerCost);
+            if (!GetSortedStartTimePerDay(lstCostEvent, CurWeekDay).ContainsKey(0))
+                reportDayCostTimeSlots.UpdateFirstEventPowerCostId(CurWeekDay,
+                                                                   LastUsedPowerCostId, LastUsedPowerCost);
 
             return reportDayCostTimeSlots;
         }
@@ -416,7 +417,7 @@ namespace PSWebReports
                     return;
 
                 //Scaling factor of 1 for the company work hours
-                if (!scalingFactor.Equals(1))
+                if (!scalingFactor.Equals(1) && !scalingFactor.Equals(double.NaN))
                 {
                     //recalculate the power saved
                     savingsRecord.PowerSaved = savingsRecord.PowerSaved * scalingFactor;
@@ -476,7 +477,7 @@ namespace PSWebReports
                     return;
 
                 //Scaling factor of 1 for the company work hours
-                if (!scalingFactor.Equals(1))
+                if (!scalingFactor.Equals(1) && !scalingFactor.Equals(double.NaN))
                 {
                     //recalculate the power consumptione
                     consumptionRecord.PowerConsumed = consumptionRecord.PowerConsumed * scalingFactor;
@@ -536,7 +537,7 @@ namespace PSWebReports
                     return;
 
                 //Scaling factor of 1 for the company work hours
-                if (!scalingFactor.Equals(1))
+                if (!scalingFactor.Equals(1) && !scalingFactor.Equals(double.NaN))
                 {
                     //recalculate the power consumptione
                     consumptionRecord.PowerConsumed = consumptionRecord.PowerConsumed * scalingFactor;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Linq;
@@ -10,9 +11,14 @@ namespace PSWebReports.Tests
     {
         private static PowerSaveReportGenerator Generator(PSCustomReportType customReportType, bool fromHomePage = false)
         {
+            return new PowerSaveReportGenerator(Args(customReportType, fromHomePage));
+        }
+
+        private static ReportGenerationArgs Args(PSCustomReportType customReportType, bool fromHomePage = false)
+        {
             // The generator reads the configured connection string; this points it at the sample database.
             string sampleDatabase = TestDatabase.ConnectionString;
-            return new PowerSaveReportGenerator(new ReportGenerationArgs
+            return new ReportGenerationArgs
             {
                 FromDate = DateTime.Today.AddDays(-30),
                 ToDate = DateTime.Now,
@@ -23,7 +29,7 @@ namespace PSWebReports.Tests
                 IncludeWksName = true,
                 FromHomePage = fromHomePage,
                 NoOfWksReport = 5,
-            });
+            };
         }
 
         private static double Money(object value)
@@ -74,6 +80,25 @@ namespace PSWebReports.Tests
 
             string text = Generator(PSCustomReportType.customBottomPowerSavers).GetExportedReport(ExportedFileType.Text);
             Assert.Contains("WKS-LEE-04\t", text);
+        }
+
+        [Fact]
+        public void ZeroLengthConsumptionRowsInATimeSlotKeepTheTotals()
+        {
+            string database = TestDatabase.Create("UPDATE tbl_PSE_PartialDayConsumptionSummaries SET EndMinutes = StartMinutes;");
+            ReportGenerationArgs between = Args(PSCustomReportType.customPowerPlan);
+            between.ReportOnEventsBetween = true;
+            between.ReportWeekDays = "0123456";
+            between.StartTime = new TimeSpan(9, 0, 0);
+            between.EndTime = new TimeSpan(17, 0, 0);
+            List<ReportData> reports = TestDatabase.With(database, () =>
+            {
+                var generator = new PowerSaveReportGenerator(between);
+                generator.GetReportAsDataSet();
+                return generator.GetReportData();
+            });
+            Assert.Equal(11, reports.Count);
+            Assert.All(reports, report => Assert.False(double.IsNaN(report.energyConsumedInKWHUnits)));
         }
     }
 }

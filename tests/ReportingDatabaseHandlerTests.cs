@@ -111,6 +111,14 @@ namespace PSWebReports.Tests
             Assert.Equal((int)(DaysOfTheWeek.Sunday | DaysOfTheWeek.Saturday), weekend.Weekdays);
             Assert.Equal(0.05f, weekend.Cost);
             Assert.Equal(62, events.Single(e => e.StartTime == 0 && e.PowerCostId == 3).Weekdays);
+
+            // Sunday, where the week's slots start, keeps its own weekend rate from 00:00 when it also
+            // has a peak from 07:00 and Saturday ends off-peak.
+            string peaks = TestDatabase.Create("INSERT INTO tbl_PSE_WeeklyRecurrencePatterns VALUES (11, 1, 420), (27, 7, 1140);"
+                + " INSERT INTO tbl_PSE_Policy_EnergyCostEvents VALUES (2, 2, 11), (2, 3, 27);");
+            WeekdaysCostTimeSlots slots = ExtractCostTimeSlotsInfo.ExtractCostTimeSlotsInfoFromCostEvents(
+                new ReportingDatabaseHandler("Data Source=" + peaks).GetEnergyCostEvents(2));
+            Assert.Equal(new[] { 0.05f, 0.15f }, slots.Data[DaysOfTheWeek.Sunday].CostTimeSlots.Select(slot => slot.PowerCost));
         }
     }
 }

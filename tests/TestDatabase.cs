@@ -43,6 +43,22 @@ namespace PSWebReports.Tests
             return path;
         }
 
+        /// <summary>Runs the call with the configured connection string pointed at the given database.</summary>
+        public static T With<T>(string database, Func<T> call)
+        {
+            string shared = ConnectionString;
+            object sharedFolder = AppDomain.CurrentDomain.GetData("DataDirectory");
+            AppDomain.CurrentDomain.SetData("DataDirectory", Path.GetDirectoryName(database) + Path.DirectorySeparatorChar);
+            try
+            {
+                return call();
+            }
+            finally
+            {
+                AppDomain.CurrentDomain.SetData("DataDirectory", sharedFolder);
+            }
+        }
+
         public static object Execute(string connectionString, string sql)
         {
             using (var connection = new SqliteConnection(connectionString))
