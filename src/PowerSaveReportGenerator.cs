@@ -190,10 +190,9 @@ namespace PSWebReports
 
                             List<DateTime> currEventTimeParts;
 
-                            // The split runs up to DateTime.Now, not the window end.
-                            // UpdateWksPowerValuesAsPerLastEvent only counts a piece while
-                            // LastEventTime is still at or before that piece's end time.
-                            SplitCurrentEventIntoPerDayEvents(item.Value.LastEventTime, DateTime.Now, out currEventTimeParts);
+                            // The split runs up to DateTime.Now, or to the window end when that
+                            // comes first.
+                            SplitCurrentEventIntoPerDayEvents(item.Value.LastEventTime, report.timeWindowEnd < DateTime.Now ? report.timeWindowEnd : DateTime.Now, out currEventTimeParts);
 
                             for (int i = 0; i < currEventTimeParts.Count; i++)
                             {
@@ -383,9 +382,8 @@ namespace PSWebReports
                 if (item.Value.FirstEventTime < _ReportGenerationArgs.ToDate &&
                     !(item.Value.LastEvent == 1022 && _ReportGenerationArgs.FromDate >= item.Value.LastEventTime))
                 {
-                    // The keys returned are the exact times from GetTimeSpansPerDay. These match
-                    // the 30 seeded keys only when LastEventTime has the same time of day as
-                    // FromDate, for example when it was clamped to FromDate.
+                    // The keys returned are the dates from GetTimeSpansPerDay, at midnight like
+                    // the 30 seeded keys when FromDate is a midnight.
                     Dictionary<DateTime, double> allDaySavingsForAWorkstation = GetDailyWksSavingsSinceLastEvent(item.Value, _ReportGenerationArgs);
 
                     foreach (var daySavings in allDaySavingsForAWorkstation)
@@ -433,7 +431,7 @@ namespace PSWebReports
             report.ECPName = powerSaveWorkstationInfo.EcpName;
             PowerData powerData = _RDBHandler.GetECPPowerData(report.ECPName, powerSaveWorkstationInfo.ServerId);
             // When LastEventTime is clamped to the window start, a zero entry is added first at
-            // that time. The first day's savings are then added onto that key.
+            // that time. The first day's savings are added onto that key when it is a midnight.
             if (powerSaveWorkstationInfo.LastEventTime < report.timeWindowStart)
             {
                 powerSaveWorkstationInfo.LastEventTime = report.timeWindowStart;
@@ -460,9 +458,8 @@ namespace PSWebReports
                 TimeSpan pcOffHibernateTime = TimeSpan.Zero;
 
                 Dictionary<DateTime, TimeSpan> daysProportionalSavedHours = null;
-                // Day slices begin at LastEventTime and move on by whole days, so keys after the
-                // first keep its time of day. Example: from 10:00 on the 1st to 15:00 on the 3rd
-                // gives 14 h, 24 h and 5 h.
+                // Day slices begin at LastEventTime and are cut at each midnight, keyed by date.
+                // Example: from 10:00 on the 1st to 15:00 on the 3rd gives 14 h, 24 h and 5 h.
                 if (GetTimeSpansPerDay(report.timeWindowEnd, powerSaveWorkstationInfo.LastEventTime, ref daysProportionalSavedHours))
                 {
                     foreach (DateTime currDate in daysProportionalSavedHours.Keys)
@@ -707,9 +704,9 @@ namespace PSWebReports
 
                             List<DateTime> currEventTimeParts;
 
-                            // The split runs to DateTime.Now, so pieces after the window end are
-                            // skipped inside UpdateWksPowerValuesAsPerLastEvent.
-                            SplitCurrentEventIntoPerDayEvents(item.Value.LastEventTime, DateTime.Now, out currEventTimeParts);
+                            // The split runs up to DateTime.Now, or to the window end when that
+                            // comes first.
+                            SplitCurrentEventIntoPerDayEvents(item.Value.LastEventTime, report.timeWindowEnd < DateTime.Now ? report.timeWindowEnd : DateTime.Now, out currEventTimeParts);
 
                             for (int i = 0; i < currEventTimeParts.Count; i++)
                             {
@@ -874,9 +871,9 @@ namespace PSWebReports
 
                             List<DateTime> currEventTimeParts;
 
-                            // Pieces end at DateTime.Now; those past the window end are not
-                            // counted.
-                            SplitCurrentEventIntoPerDayEvents(item.Value.LastEventTime, DateTime.Now, out currEventTimeParts);
+                            // The split runs up to DateTime.Now, or to the window end when that
+                            // comes first.
+                            SplitCurrentEventIntoPerDayEvents(item.Value.LastEventTime, report.timeWindowEnd < DateTime.Now ? report.timeWindowEnd : DateTime.Now, out currEventTimeParts);
 
                             for (int i = 0; i < currEventTimeParts.Count; i++)
                             {
@@ -1208,12 +1205,12 @@ namespace PSWebReports
                     hours = currActionTime - prevActionTime;
                 }
 
-                // After the first slice the keys keep the first key's time of day, not midnight,
-                // because the step below adds whole days.
-                perDayTimeSpan.Add(prevActionTime, hours);
+                // Each slice is keyed by its date at midnight, and the next slice starts at the
+                // next midnight.
+                perDayTimeSpan.Add(prevActionTime.Date, hours);
                 // Example: start at 22:00 on day 1 and end at 03:00 on day 3. The slices are 2 h,
-                // 24 h and 3 h, with keys at 22:00 on each day.
-                prevActionTime = prevActionTime.AddDays(1);
+                // 24 h and 3 h, keyed at midnight of each day.
+                prevActionTime = prevActionTime.Date.AddDays(1);
             }
 
             return perDayTimeSpan.Count > 0 ? true : false;
@@ -1241,11 +1238,9 @@ namespace PSWebReports
 
             TimeSpan hours = new TimeSpan();
             hours = prvHr - prevActionTime;
-            // hours.Hours is the hour part of the span, so this applies only when the gap is a
-            // negative whole hour or more. Subtracting a negative span moves prevActionTime later,
-            // to prvHr.
-            if (hours.Hours < 0)
-                prevActionTime = prevActionTime.Subtract(hours);
+            // A start before prvHr is moved later, to prvHr. A start inside the last day is kept.
+            if (hours > TimeSpan.Zero)
+                prevActionTime = prevActionTime.Add(hours);
 
             // When the interval crosses midnight it becomes two slices. The second is keyed at
             // currActionTime and runs from midnight to the end.
@@ -1283,9 +1278,10 @@ namespace PSWebReports
             }
             else
             {
-                // Starts at midnight of the day the interval begins and walks one day at a time up
-                // to and including currActionTime's day.
-                for (DateTime timeIter = new DateTime(prevActionTime.Year, prevActionTime.Month, prevActionTime.Day, 0, 0, 0);
+                // Starts at midnight of the day before the interval begins, whose window may run
+                // past midnight into it, and walks one day at a time up to and including
+                // currActionTime's day.
+                for (DateTime timeIter = new DateTime(prevActionTime.Year, prevActionTime.Month, prevActionTime.Day, 0, 0, 0).AddDays(-1);
                     timeIter <= currActionTime;
                     timeIter = timeIter.AddDays(1))
                 {

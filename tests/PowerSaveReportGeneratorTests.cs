@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace PSWebReports.Tests
@@ -30,6 +31,14 @@ namespace PSWebReports.Tests
                 FromHomePage = fromHomePage,
                 NoOfWksReport = 5,
             };
+        }
+
+        /// <summary>A sample database with no summary rows, where every workstation has been off since the given time of a day.</summary>
+        private static string OffSince(string time, int daysAgo)
+        {
+            return TestDatabase.Create("DELETE FROM tbl_PSE_PartialDaySavingsSummaries; DELETE FROM tbl_PSE_PartialDayConsumptionSummaries;"
+                + " UPDATE tbl_PSE_Workstations SET LastEvent = 1016,"
+                + " LastEventTime = strftime('%Y-%m-%d " + time + "', 'now', 'localtime', '-" + daysAgo + " days');");
         }
 
         private static double Money(object value)
@@ -80,6 +89,52 @@ namespace PSWebReports.Tests
 
             string text = Generator(PSCustomReportType.customBottomPowerSavers).GetExportedReport(ExportedFileType.Text);
             Assert.Contains("WKS-LEE-04\t", text);
+        }
+
+        [Fact]
+        public void DashboardChartsCountAnOpenIntervalByDayAndHour()
+        {
+            // Here an open interval is priced at the UI culture's default rate, which the invariant culture lacks.
+            CultureInfo uiCulture = CultureInfo.CurrentUICulture;
+            Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-GB");
+            try
+            {
+                // Savings trend: off since noon four days ago gives half a day, then whole days.
+                Dictionary<DateTime, double> days = TestDatabase.With(OffSince("12:00:00.000", 4),
+                    () => Generator(PSCustomReportType.customConsumptionProfile).GetLast30DaysSavings());
+                double half = days[DateTime.Today.AddDays(-4)];
+                Assert.True(half > 0);
+                Assert.Equal(2 * half, days[DateTime.Today.AddDays(-3)], 6);
+                Assert.Equal(2 * half, days[DateTime.Today.AddDays(-1)], 6);
+
+                // Hourly savings: off since 23:59 yesterday, within the last day, counts on yesterday's hours.
+                ReportGenerationArgs lastDay = Args(PSCustomReportType.customConsumptionProfile);
+                lastDay.FromDate = DateTime.Today.AddDays(-1);
+                Dictionary<DateTime, Dictionary<int, double>> hours = TestDatabase.With(OffSince("23:59:00.000", 1),
+                    () => new PowerSaveReportGenerator(lastDay).GetLast24HoursSavings());
+                Assert.All(hours[DateTime.Today.AddDays(-1)].Values, savings => Assert.True(savings > 0));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = uiCulture;
+            }
+        }
+
+        [Fact]
+        public void ReportStopsAnOpenIntervalAtTheWindowEnd()
+        {
+            // WKS-LEE-01's policy changes its cost during the day. Off since noon five days ago, it
+            // saves for 12 hours up to midnight four days ago and 36 hours up to midnight three days ago.
+            string database = OffSince("12:00:00.000", 5);
+            Func<int, double> savedUpTo = daysAgo => TestDatabase.With(database, () =>
+            {
+                ReportGenerationArgs args = Args(PSCustomReportType.customPowerPlan);
+                args.ToDate = DateTime.Today.AddDays(-daysAgo);
+                var generator = new PowerSaveReportGenerator(args);
+                generator.GetReportAsDataSet();
+                return generator.GetReportData().Single(report => report.wksName == "WKS-LEE-01").energySavedInKWHUnits;
+            });
+            Assert.Equal(3 * savedUpTo(4), savedUpTo(3), 6);
         }
 
         [Fact]
