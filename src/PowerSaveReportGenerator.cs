@@ -14,6 +14,7 @@ namespace PSWebReports
     using System.Web;
     using System.Globalization;
     using System.Configuration;
+    using System.Text.RegularExpressions;
 
     /// <summary>
     /// Builds the power-save reports for every workstation over the window in
@@ -1896,8 +1897,11 @@ namespace PSWebReports
                    xmltoconvert = GetReportAsText(reportAsXmlStreamReader,reportGenArgs.PSCustomReportType,reportGenArgs.ReportType);
                    
                }
-               // Commas are first turned into dots so that numbers and currency written with a
-               // comma decimal do not add columns. The ';' separators then become commas.
+               // Where the culture groups thousands with commas, those between digits are dropped
+               // first. Other commas are turned into dots so that numbers and currency written
+               // with a comma decimal do not add columns. The ';' separators then become commas.
+               if (CultureInfo.CurrentCulture.NumberFormat.CurrencyGroupSeparator == ",")
+                   xmltoconvert = Regex.Replace(xmltoconvert, @"(?<=\d),(?=\d{3})", "");
                string Csv=xmltoconvert.Replace(',', '.');
                Csv=Csv.Replace(';',',');
                 return Csv;
@@ -4131,16 +4135,15 @@ namespace PSWebReports
 
         #region helper functions to generate html output file
         /// <summary>
-        /// Loads the XSLT file and transforms the XML into a new stream. Any failure is swallowed,
-        /// and an empty or partly written stream is returned.
+        /// Loads the XSLT file and transforms the XML into a new stream. A failure is thrown on to
+        /// the caller.
         /// </summary>
         internal MemoryStream ParseXmlToHtml(Stream xmlReport, string xsltFileName)
         {
             XslCompiledTransform xslTransform = null;
 
             MemoryStream mem = new MemoryStream();
-            // The writer is never flushed or closed, so output still buffered in it may not reach
-            // mem.
+            // The writer is flushed but not closed, because closing it would close mem.
             XmlWriter writer = XmlWriter.Create(mem);
 
             try
@@ -4152,9 +4155,11 @@ namespace PSWebReports
 
                 XmlReader xmlreader = XmlReader.Create(xmlReport);
                 xslTransform.Transform(xmlreader, writer);
+                writer.Flush();
             }
             catch (Exception)
             {
+                throw;
             }
             return mem;
 

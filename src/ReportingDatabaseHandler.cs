@@ -72,7 +72,7 @@ namespace PSWebReports
                 {
                     // Uses a fixed format with milliseconds so the server does not depend on the
                     // culture's date format, for example '2020-03-05 14:07:09.250'.
-                    result = string.Format("'{0}'", ((DateTime)obj).ToString("yyyy-MM-dd HH:mm:ss.fff"));
+                    result = string.Format("'{0}'", ((DateTime)obj).ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture));
                 }
                 else if (obj is float)
                 {
@@ -135,8 +135,9 @@ namespace PSWebReports
                     query += AddSingleQuotesIfRequired(info.WorkstationId);
                     query += ",";
                 }
-                // Drops the comma after the last workstation id before the list is closed.
-                query = query.Remove(query.Length - 1, 1);
+                // Drops the comma after the last workstation id before the list is closed. With no
+                // workstations the list holds only NULL, which matches no row.
+                query = workstationInfo.Count > 0 ? query.Remove(query.Length - 1, 1) : query + "NULL";
                 query += ") ";
             }
             else
@@ -163,7 +164,7 @@ namespace PSWebReports
                     query += AddSingleQuotesIfRequired(info.WorkstationId);
                     query += ",";
                 }
-                query = query.Remove(query.Length - 1, 1);
+                query = workstationInfo.Count > 0 ? query.Remove(query.Length - 1, 1) : query + "NULL";
                 query += ")";
 
                 // Because CostPerKwHValue is in the grouping, a workstation with several cost
@@ -340,7 +341,7 @@ namespace PSWebReports
                     query += AddSingleQuotesIfRequired(info.WorkstationId);
                     query += ",";
                 }
-                query = query.Remove(query.Length - 1, 1);
+                query = workstationInfo.Count > 0 ? query.Remove(query.Length - 1, 1) : query + "NULL";
                 query += ") ";
             }
             else
@@ -361,7 +362,7 @@ namespace PSWebReports
                     query += AddSingleQuotesIfRequired(info.WorkstationId);
                     query += ",";
                 }
-                query = query.Remove(query.Length - 1, 1);
+                query = workstationInfo.Count > 0 ? query.Remove(query.Length - 1, 1) : query + "NULL";
                 query += ")";
 
                 query += " GROUP BY WorkstationId, PowerSaveModeId, CostPerKwHValue";
@@ -420,7 +421,7 @@ namespace PSWebReports
                     query += AddSingleQuotesIfRequired(info.WorkstationId);
                     query += ",";
                 }
-                query = query.Remove(query.Length - 1, 1);
+                query = workstationInfo.Count > 0 ? query.Remove(query.Length - 1, 1) : query + "NULL";
                 query += ") ";
             }
             else
@@ -439,7 +440,7 @@ namespace PSWebReports
                     query += AddSingleQuotesIfRequired(info.WorkstationId);
                     query += ",";
                 }
-                query = query.Remove(query.Length - 1, 1);
+                query = workstationInfo.Count > 0 ? query.Remove(query.Length - 1, 1) : query + "NULL";
                 query += ")";
 
                 query += " GROUP BY WorkstationId, CostPerKwHValue";
@@ -487,7 +488,7 @@ namespace PSWebReports
                     query += AddSingleQuotesIfRequired(info.WorkstationId);
                     query += ",";
                 }
-                query = query.Remove(query.Length - 1, 1);
+                query = workstationInfo.Count > 0 ? query.Remove(query.Length - 1, 1) : query + "NULL";
                 query += ") ";
             }
             else
@@ -506,7 +507,7 @@ namespace PSWebReports
                     query += AddSingleQuotesIfRequired(info.WorkstationId);
                     query += ",";
                 }
-                query = query.Remove(query.Length - 1, 1);
+                query = workstationInfo.Count > 0 ? query.Remove(query.Length - 1, 1) : query + "NULL";
                 query += ")";
 
                 query += " GROUP BY WorkstationId, CostPerKwHValue";

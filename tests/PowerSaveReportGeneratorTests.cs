@@ -89,6 +89,12 @@ namespace PSWebReports.Tests
 
             string text = Generator(PSCustomReportType.customBottomPowerSavers).GetExportedReport(ExportedFileType.Text);
             Assert.Contains("WKS-LEE-04\t", text);
+
+            // Amounts over a thousand lose their thousands separator, not their decimal point.
+            ReportGenerationArgs allDays = Args(PSCustomReportType.customConsumptionProfile);
+            allDays.FromDate = Constants.MinSQLDate;
+            string total = new PowerSaveReportGenerator(allDays).GetExportedReport(ExportedFileType.Csv).Split('\n').Single(line => line.StartsWith(",,,,Total,", StringComparison.Ordinal));
+            Assert.Matches(@"^,,,,Total,\d+\.\d\d,\d+\.\d\d,\D\d{4,}\.\d\d,", total);
         }
 
         [Fact]
