@@ -46,6 +46,7 @@ namespace PSWebReports.Tests
         /// <summary>Runs the call with the configured connection string pointed at the given database.</summary>
         public static T With<T>(string database, Func<T> call)
         {
+            // Reading the connection string first points DataDirectory at the shared database, which is put back after the call.
             string shared = ConnectionString;
             object sharedFolder = AppDomain.CurrentDomain.GetData("DataDirectory");
             AppDomain.CurrentDomain.SetData("DataDirectory", Path.GetDirectoryName(database) + Path.DirectorySeparatorChar);
