@@ -290,10 +290,10 @@ namespace PSWebReports
                     }
 
                     savingsList.Sort();
-                    // Despite its name, this flag is true when the count is odd. For an odd count
-                    // the middle element is used; for example with 5 values, index 2.
-                    bool bIsEvenNumberOfElements = (savingsList.Count % 2 == 1);
-                    if (bIsEvenNumberOfElements)
+                    // For an odd count the middle element is used; for example with 5 values,
+                    // index 2.
+                    bool bIsOddNumberOfElements = (savingsList.Count % 2 == 1);
+                    if (bIsOddNumberOfElements)
                     {
                         int len = savingsList.Count - 1;
                         int mid = len / 2;

@@ -52,7 +52,7 @@ namespace PSWebReports
         /// Returns the lowest bit index, from 0 to 6, set in any event's Weekdays mask. It also
         /// returns 0 when no event sets any of the low seven bits.
         /// </summary>
-        private static int GetDayOfWeekWithAtleastOneConstEvent(List<EnergyCostEvent> lstCostEvent)
+        private static int GetDayOfWeekWithAtleastOneCostEvent(List<EnergyCostEvent> lstCostEvent)
         {
             int dayOfWeek = 0;
             for (int index = 0; index < 7; ++index)
@@ -83,7 +83,7 @@ namespace PSWebReports
             // Start from the lowest weekday index (0 = bit 0) that has at least one cost event.
             // The walk then covers all seven days and wraps around, so the cost still in effect at
             // the end of the week carries into the next day's slots.
-            int dayOfWeek = GetDayOfWeekWithAtleastOneConstEvent(lstCostEvent);
+            int dayOfWeek = GetDayOfWeekWithAtleastOneCostEvent(lstCostEvent);
             int StartDayOfWeek = dayOfWeek;
 
             // These carry the most recent cost across day boundaries. A day with no event at
@@ -713,14 +713,14 @@ namespace PSWebReports
                     // The from date is cut to midnight so that the whole first day is included.
                     reportParam.FromDate = reportParam.FromDate.Date;
 
-                    DateTime dtPowerData = DateTime.ParseExact(dates[1], "M/d/yyyy h:m:s tt", CultureInfo.InvariantCulture);
+                    DateTime toDate = DateTime.ParseExact(dates[1], "M/d/yyyy h:m:s tt", CultureInfo.InvariantCulture);
 
                     // A past end date is pushed to 23:59:59 to include the whole day. Today's date
                     // keeps its given time so the range does not reach into the future.
-                    if (DateTime.Now.Date > dtPowerData.Date)
-                        dtPowerData = new DateTime(dtPowerData.Year, dtPowerData.Month, dtPowerData.Day, 23, 59, 59);
+                    if (DateTime.Now.Date > toDate.Date)
+                        toDate = new DateTime(toDate.Year, toDate.Month, toDate.Day, 23, 59, 59);
                     
-                    reportParam.ToDate = dtPowerData;
+                    reportParam.ToDate = toDate;
 
                    
 
@@ -1018,12 +1018,12 @@ namespace PSWebReports
 
                         reportParam.FromDate = tempFromDate.Date;
 
-                        DateTime dtPowerData = tempToDate;
+                        DateTime toDate = tempToDate;
 
-                        if (DateTime.Now.Date > dtPowerData.Date)
-                            dtPowerData = new DateTime(dtPowerData.Year, dtPowerData.Month, dtPowerData.Day, 23, 59, 59);
+                        if (DateTime.Now.Date > toDate.Date)
+                            toDate = new DateTime(toDate.Year, toDate.Month, toDate.Day, 23, 59, 59);
 
-                        reportParam.ToDate = dtPowerData;
+                        reportParam.ToDate = toDate;
                     }
 
                     

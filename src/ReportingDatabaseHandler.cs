@@ -185,7 +185,7 @@ namespace PSWebReports
                     // match the branch that built the query.
                     PowerSavingsSummary record = (reportGenArgs.ReportOnEventsBetween)
                         ? ParsePowerSavingsRecord(reader)
-                        : ParsePowerSavingsRecord2(reader);
+                        : ParseTotalPowerSavingsRecord(reader);
 
                     SavingsRecordProcessor(record);
                     recordsRead++;
@@ -377,7 +377,7 @@ namespace PSWebReports
                 {
                     PowerSavingsSummary record = (reportGenArgs.ReportOnEventsBetween)
                         ? ParseTopBottomPowerSavingsRecord(reader)
-                        : ParseTopBottomPowerSavingsRecord2(reader);
+                        : ParseTotalTopBottomPowerSavingsRecord(reader);
 
                     SavingsRecordProcessor(record);
                     recordsRead++;
@@ -456,7 +456,7 @@ namespace PSWebReports
                 {
                     PowerConsumptionSummary record = (reportGenArgs.ReportOnEventsBetween)
                         ? ParsePowerConsumptionRecord(reader)
-                        : ParsePowerConsumptionRecord2(reader);
+                        : ParseTotalPowerConsumptionRecord(reader);
 
                     ConsumptionRecordProcessor(record);
                     recordsRead++;
@@ -523,7 +523,7 @@ namespace PSWebReports
                 {
                     PowerConsumptionSummary record = (reportGenArgs.ReportOnEventsBetween)
                         ? ParseTopBottomPowerConsumptionRecord(reader)
-                        : ParseTopBottomPowerConsumptionRecord2(reader);
+                        : ParseTotalTopBottomPowerConsumptionRecord(reader);
 
                     ConsumptionRecordProcessor(record);
                     recordsRead++;
@@ -538,7 +538,7 @@ namespace PSWebReports
         /// so the values unbox as int and double here, but as Int16, Byte and float in the raw
         /// parsers.
         /// </summary>
-        private PowerSavingsSummary ParsePowerSavingsRecord2(SqlDataReader reader)
+        private PowerSavingsSummary ParseTotalPowerSavingsRecord(SqlDataReader reader)
         {
             PowerSavingsSummary newRecord = new PowerSavingsSummary();
 
@@ -577,7 +577,7 @@ namespace PSWebReports
             return newRecord;
         }
 
-        private PowerSavingsSummary ParseTopBottomPowerSavingsRecord2(SqlDataReader reader)
+        private PowerSavingsSummary ParseTotalTopBottomPowerSavingsRecord(SqlDataReader reader)
         {
             PowerSavingsSummary newRecord = new PowerSavingsSummary();
 
@@ -601,7 +601,7 @@ namespace PSWebReports
             return newRecord;
         }
 
-        private PowerConsumptionSummary ParsePowerConsumptionRecord2(SqlDataReader reader)
+        private PowerConsumptionSummary ParseTotalPowerConsumptionRecord(SqlDataReader reader)
         {
             PowerConsumptionSummary newRecord = new PowerConsumptionSummary();
 
@@ -629,7 +629,7 @@ namespace PSWebReports
             return newRecord;
         }
 
-        private PowerConsumptionSummary ParseTopBottomPowerConsumptionRecord2(SqlDataReader reader)
+        private PowerConsumptionSummary ParseTotalTopBottomPowerConsumptionRecord(SqlDataReader reader)
         {
             PowerConsumptionSummary newRecord = new PowerConsumptionSummary();
 
@@ -948,7 +948,7 @@ namespace PSWebReports
                 workstationInfo = new Dictionary<int, PowerSaveWorkstationInfo>();
                 while (reader.Read())
                 {
-                    PowerSaveWorkstationInfo record = ParsePowerSaveWorkstationInfo1(reader);
+                    PowerSaveWorkstationInfo record = ParsePowerSaveWorkstationInfo_V2(reader);
                     workstationInfo[record.WorkstationId] = record;
                 }
                 reader.Close();
@@ -960,7 +960,7 @@ namespace PSWebReports
         /// Same column positions as the V1 parser, except that column 6 holds the policy name and
         /// there is no cost column.
         /// </summary>
-        private PowerSaveWorkstationInfo ParsePowerSaveWorkstationInfo1(SqlDataReader reader)
+        private PowerSaveWorkstationInfo ParsePowerSaveWorkstationInfo_V2(SqlDataReader reader)
         {
             PowerSaveWorkstationInfo newRecord = new PowerSaveWorkstationInfo();
 
