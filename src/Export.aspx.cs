@@ -43,16 +43,16 @@ namespace PSWebReports
                 // ReportType values other than 1 to 4 keep the consumption profile default.
                 switch (reportParams.ReportType)
                 {
-                    case 1:
+                    case (int)ReportParameters.ParameterReportType.customConsumptionProfile:
                         customReportType = PSCustomReportType.customConsumptionProfile;
                         break;
-                    case 2:
+                    case (int)ReportParameters.ParameterReportType.customPowerPlan:
                         customReportType = PSCustomReportType.customPowerPlan;
                         break;
-                    case 3:
+                    case (int)ReportParameters.ParameterReportType.topPowerSavers:
                         customReportType = PSCustomReportType.customTopPowerSavers;
                         break;
-                    case 4:
+                    case (int)ReportParameters.ParameterReportType.bottomPowerSavers:
                         customReportType = PSCustomReportType.customBottomPowerSavers;
                         break;
                 }
