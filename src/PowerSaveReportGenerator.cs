@@ -129,11 +129,11 @@ namespace PSWebReports
                 report.bPowerSaveInstalled = true;
 
                 // A workstation is left out when its first event comes on or after the window end.
-                // It is also left out when its last event is 1022 and that event happened on or
-                // before the window start. Such a report is never added to the list, so setting
+                // It is also left out when its last event is Uninstalled and that event happened on
+                // or before the window start. Such a report is never added to the list, so setting
                 // bPowerSaveInstalled to false has no effect on the output.
                 if (item.Value.FirstEventTime >= _ReportGenerationArgs.ToDate || 
-                    (item.Value.LastEvent == 1022 && _ReportGenerationArgs.FromDate >= item.Value.LastEventTime))
+                    (item.Value.LastEvent == (int)EPowerSaveEvent.Uninstalled && _ReportGenerationArgs.FromDate >= item.Value.LastEventTime))
                 {
                     report.bPowerSaveInstalled = false;
                 }
@@ -324,7 +324,7 @@ namespace PSWebReports
             {
                 // Power Save installed
                 if (item.Value.FirstEventTime < _ReportGenerationArgs.ToDate &&
-                    !(item.Value.LastEvent == 1022 && _ReportGenerationArgs.FromDate >= item.Value.LastEventTime))
+                    !(item.Value.LastEvent == (int)EPowerSaveEvent.Uninstalled && _ReportGenerationArgs.FromDate >= item.Value.LastEventTime))
                 {
                     Dictionary<DateTime, double> allHourSavings = GetHourlyWksSavingsSinceLastEvent(item.Value, _ReportGenerationArgs);
 
@@ -381,7 +381,7 @@ namespace PSWebReports
             {
                 // Power Save installed
                 if (item.Value.FirstEventTime < _ReportGenerationArgs.ToDate &&
-                    !(item.Value.LastEvent == 1022 && _ReportGenerationArgs.FromDate >= item.Value.LastEventTime))
+                    !(item.Value.LastEvent == (int)EPowerSaveEvent.Uninstalled && _ReportGenerationArgs.FromDate >= item.Value.LastEventTime))
                 {
                     // The keys returned are the dates from GetTimeSpansPerDay, at midnight like
                     // the 30 seeded keys when FromDate is a midnight.
@@ -445,9 +445,9 @@ namespace PSWebReports
             {
                 MonitorPowerMode previousState_Monitor = MonitorPowerMode.notPowerSaving;
                 WorkstationPowerMode previousState_Pc = WorkstationPowerMode.notPowerSaving;
-                // For event 1036, and for any code not listed in the state mappings, both states
-                // stay notPowerSaving, so no time is counted.
-                if (powerSaveWorkstationInfo.LastEvent != 1036)
+                // For RequestingHDPowerDown, and for any code not listed in the state mappings, both
+                // states stay notPowerSaving, so no time is counted.
+                if (powerSaveWorkstationInfo.LastEvent != (int)EPowerSaveEvent.RequestingHDPowerDown)
                 {
                     previousState_Monitor = GetMonitorStateFromAction(powerSaveWorkstationInfo.LastEvent);
                     previousState_Pc = GetPcStateFromAction(powerSaveWorkstationInfo.LastEvent);
@@ -538,7 +538,7 @@ namespace PSWebReports
             {
                 MonitorPowerMode previousState_Monitor = MonitorPowerMode.notPowerSaving;
                 WorkstationPowerMode previousState_Pc = WorkstationPowerMode.notPowerSaving;
-                if (powerSaveWorkstationInfo.LastEvent != 1036)
+                if (powerSaveWorkstationInfo.LastEvent != (int)EPowerSaveEvent.RequestingHDPowerDown)
                 {
                     previousState_Monitor = GetMonitorStateFromAction(powerSaveWorkstationInfo.LastEvent);
                     previousState_Pc = GetPcStateFromAction(powerSaveWorkstationInfo.LastEvent);
@@ -660,7 +660,7 @@ namespace PSWebReports
                 // Same installed test as GetExportedReport; workstations that fail it are never
                 // added.
                 if (item.Value.FirstEventTime >= _ReportGenerationArgs.ToDate ||
-                    (item.Value.LastEvent == 1022 && _ReportGenerationArgs.FromDate >= item.Value.LastEventTime))
+                    (item.Value.LastEvent == (int)EPowerSaveEvent.Uninstalled && _ReportGenerationArgs.FromDate >= item.Value.LastEventTime))
                 {
                     report.bPowerSaveInstalled = false;
                 }
@@ -829,7 +829,7 @@ namespace PSWebReports
 
                 // Same installed test as the other report builders.
                 if (item.Value.FirstEventTime >= _ReportGenerationArgs.ToDate ||
-                    (item.Value.LastEvent == 1022 && _ReportGenerationArgs.FromDate >= item.Value.LastEventTime))
+                    (item.Value.LastEvent == (int)EPowerSaveEvent.Uninstalled && _ReportGenerationArgs.FromDate >= item.Value.LastEventTime))
                 {
                     report.bPowerSaveInstalled = false;
                 }
@@ -965,9 +965,9 @@ namespace PSWebReports
 
                 MonitorPowerMode previousState_Monitor = MonitorPowerMode.notPowerSaving;
                 WorkstationPowerMode previousState_Pc = WorkstationPowerMode.notPowerSaving;
-                // 1036 and any unmapped code leave both states at notPowerSaving, and only the
-                // "full on" bucket can then grow.
-                if (powerSaveWorkstationInfo.LastEvent != 1036)
+                // RequestingHDPowerDown and any unmapped code leave both states at notPowerSaving, and
+                // only the "full on" bucket can then grow.
+                if (powerSaveWorkstationInfo.LastEvent != (int)EPowerSaveEvent.RequestingHDPowerDown)
                 {
                     previousState_Monitor = GetMonitorStateFromAction(powerSaveWorkstationInfo.LastEvent);
                     previousState_Pc = GetPcStateFromAction(powerSaveWorkstationInfo.LastEvent);
@@ -981,9 +981,9 @@ namespace PSWebReports
                 TimeSpan pcPartialOnWithMonitorOff = TimeSpan.Zero;
                 TimeSpan pcPartialOnWithPcStandby = TimeSpan.Zero;
                 TimeSpan pcPartialOnWithPcHibernateOrOff = TimeSpan.Zero;
-                // Only event 1022 counts as uninstalled. For that state no on-time bucket is
+                // Only the Uninstalled event counts as uninstalled. For that state no on-time bucket is
                 // filled in AddPcOnTimeIfApplicable.
-                PowerSaveState psState = (powerSaveWorkstationInfo.LastEvent.Equals(1022)) ?
+                PowerSaveState psState = (powerSaveWorkstationInfo.LastEvent.Equals((int)EPowerSaveEvent.Uninstalled)) ?
                             PowerSaveState.uninstalled : PowerSaveState.installed;
 
                 List<TimeSpan> timeSpanList = new List<TimeSpan>();
@@ -1346,7 +1346,7 @@ namespace PSWebReports
 
         /// <summary>
         /// Sets the install state from an event. An unknown state always becomes installed,
-        /// whatever the event. 1021 sets installed and 1022 sets uninstalled.
+        /// whatever the event. PowerSaveStarted sets installed and Uninstalled sets uninstalled.
         /// </summary>
         private void UpdatePsStateFromActionIfApplicable(int EventCode, ref PowerSaveState psSate)
         {
@@ -1356,13 +1356,13 @@ namespace PSWebReports
                 return;
             }
 
-            if (EventCode.Equals(1021))
+            if (EventCode.Equals((int)EPowerSaveEvent.PowerSaveStarted))
             {
                 psSate = PowerSaveState.installed;
                 return;
             }
 
-            if (EventCode.Equals(1022))
+            if (EventCode.Equals((int)EPowerSaveEvent.Uninstalled))
             {
                 psSate = PowerSaveState.uninstalled;
                 return;
@@ -1371,45 +1371,46 @@ namespace PSWebReports
 
         /// <summary>
         /// Maps an event code to the PC power state it leaves behind. Codes not listed map to
-        /// notPowerSaving. 1023 matches full_off first, so its audit_off branch is never reached.
+        /// notPowerSaving. ConsoleShutdownWks matches full_off first, so its audit_off branch is never
+        /// reached.
         /// </summary>
         private WorkstationPowerMode GetPcStateFromAction(int EventCode)
         {
             WorkstationPowerMode pcState = WorkstationPowerMode.notPowerSaving;
 
-            if (EventCode == 1014)
+            if (EventCode == (int)EPowerSaveEvent.AboutToStandby)
             {
                 pcState = WorkstationPowerMode.full_standby;
             }
-            else if (EventCode == 1012)
+            else if (EventCode == (int)EPowerSaveEvent.AboutToHibernate)
             {
                 pcState = WorkstationPowerMode.full_hibernate;
             }
-            else if ((EventCode == 1016) || (EventCode == 1206) || (EventCode == 1023))
+            else if ((EventCode == (int)EPowerSaveEvent.AboutToShutdown) || (EventCode == (int)ECoreConsoleEvent.Shutdown) || (EventCode == (int)EPowerSaveEvent.ConsoleShutdownWks))
             {
                 pcState = WorkstationPowerMode.full_off;
             }
-            else if (EventCode == 1030)
+            else if (EventCode == (int)EPowerSaveEvent.Audit_Standby)
             {
                 pcState = WorkstationPowerMode.audit_standby;
             }
-            else if (EventCode == 1029)
+            else if (EventCode == (int)EPowerSaveEvent.Audit_Hibernate)
             {
                 pcState = WorkstationPowerMode.audit_hibernate;
             }
-            else if ((EventCode == 1031) || (EventCode == 1023))
+            else if ((EventCode == (int)EPowerSaveEvent.Audit_Shutdown) || (EventCode == (int)EPowerSaveEvent.ConsoleShutdownWks))
             {
                 pcState = WorkstationPowerMode.audit_off;
             }
-            else if (EventCode == 1034)
+            else if (EventCode == (int)EPowerSaveEvent.Native_Standby)
             {
                 pcState = WorkstationPowerMode.native_standby;
             }
-            else if (EventCode == 1033)
+            else if (EventCode == (int)EPowerSaveEvent.Native_Hibernate)
             {
                 pcState = WorkstationPowerMode.native_hibernate;
             }
-            else if ((EventCode == 1035) || (EventCode == 1212))
+            else if ((EventCode == (int)EPowerSaveEvent.Native_Shutdown) || (EventCode == (int)ECoreConsoleEvent.SystemShutdown))
             {
                 pcState = WorkstationPowerMode.native_off;
             }
@@ -1419,22 +1420,22 @@ namespace PSWebReports
 
         /// <summary>
         /// Maps an event code to the monitor state it leaves behind. Every PC-state code also sets
-        /// the matching monitor state, and codes not listed map to notPowerSaving. 1023 matches
-        /// full first.
+        /// the matching monitor state, and codes not listed map to notPowerSaving. ConsoleShutdownWks
+        /// matches full first.
         /// </summary>
         private MonitorPowerMode GetMonitorStateFromAction(int EventCode)
         {
             MonitorPowerMode monitorState = MonitorPowerMode.notPowerSaving;
 
-            if ((EventCode == 1011) || (EventCode == 1014) || (EventCode == 1012) || (EventCode == 1016) || (EventCode == 1206) || (EventCode == 1023))
+            if ((EventCode == (int)EPowerSaveEvent.MonitorOff) || (EventCode == (int)EPowerSaveEvent.AboutToStandby) || (EventCode == (int)EPowerSaveEvent.AboutToHibernate) || (EventCode == (int)EPowerSaveEvent.AboutToShutdown) || (EventCode == (int)ECoreConsoleEvent.Shutdown) || (EventCode == (int)EPowerSaveEvent.ConsoleShutdownWks))
             {
                 monitorState = MonitorPowerMode.full_standbyAndOff;
             }
-            else if ((EventCode == 1028) || (EventCode == 1030) || (EventCode == 1029) || (EventCode == 1031) || (EventCode == 1023))
+            else if ((EventCode == (int)EPowerSaveEvent.Audit_MonitorOff) || (EventCode == (int)EPowerSaveEvent.Audit_Standby) || (EventCode == (int)EPowerSaveEvent.Audit_Hibernate) || (EventCode == (int)EPowerSaveEvent.Audit_Shutdown) || (EventCode == (int)EPowerSaveEvent.ConsoleShutdownWks))
             {
                 monitorState = MonitorPowerMode.audit_standbyAndOff;
             }
-            else if ((EventCode == 1032) || (EventCode == 1034) || (EventCode == 1033) || (EventCode == 1035) || (EventCode == 1212))
+            else if ((EventCode == (int)EPowerSaveEvent.Native_MonitorOff) || (EventCode == (int)EPowerSaveEvent.Native_Standby) || (EventCode == (int)EPowerSaveEvent.Native_Hibernate) || (EventCode == (int)EPowerSaveEvent.Native_Shutdown) || (EventCode == (int)ECoreConsoleEvent.SystemShutdown))
             {
                 monitorState = MonitorPowerMode.native_standbyAndOff;
             }
