@@ -164,13 +164,11 @@ namespace PSWebReports
         {
             // Uses the same colon order that the string constructor expects, so reading it back
             // with InvariantCulture gives the same values.
-            string tempStr = Convert.ToString(MonitorOnPowerW, System.Globalization.CultureInfo.InvariantCulture) + ":" +
+            return Convert.ToString(MonitorOnPowerW, System.Globalization.CultureInfo.InvariantCulture) + ":" +
                    Convert.ToString(MonitorStandbyPowerW, System.Globalization.CultureInfo.InvariantCulture) + ":" +
                    Convert.ToString(ComputerOnPowerW, System.Globalization.CultureInfo.InvariantCulture) + ":" +
                    Convert.ToString(ComputerStandbyPowerW, System.Globalization.CultureInfo.InvariantCulture) + ":" +
                     Convert.ToString(ElectrictyPriceMoneyUnitsPerKWh, System.Globalization.CultureInfo.InvariantCulture);
-
-            return tempStr;
         }
         #endregion
 

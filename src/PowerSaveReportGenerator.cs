@@ -587,7 +587,7 @@ namespace PSWebReports
                         Consumption = report.savingsInMoneyUnits;
 
                         //To Add the hours without summing so that we can get the hourwise values in UI instead of day totals
-                        Consumption /= (double)daysProportionalSavedHours[currDate].TotalHours;
+                        Consumption /= daysProportionalSavedHours[currDate].TotalHours;
                         if (hrSavings.ContainsKey(currDate.Date))
                         {
                             hrSavings[currDate.Date] = hrSavings[currDate.Date] + Consumption;
@@ -1176,7 +1176,7 @@ namespace PSWebReports
                 prevActionTime = prevActionTime.AddDays(1);
             }
 
-            return daysProportionalSavedHours.Count > 0 ? true : false;
+            return daysProportionalSavedHours.Count > 0;
         }
 
         /// <summary>
@@ -1214,7 +1214,7 @@ namespace PSWebReports
                 prevActionTime = prevActionTime.Date.AddDays(1);
             }
 
-            return perDayTimeSpan.Count > 0 ? true : false;
+            return perDayTimeSpan.Count > 0;
         }
 
 
@@ -1260,7 +1260,7 @@ namespace PSWebReports
             }
 
 
-            return hourlyTimeSpan.Count > 0 ? true : false;
+            return hourlyTimeSpan.Count > 0;
         }
 
 
@@ -1341,7 +1341,7 @@ namespace PSWebReports
                 }
             }
 
-            return timesToAdd.Count > 0 ? true : false;
+            return timesToAdd.Count > 0;
         }
 
         /// <summary>
@@ -1831,8 +1831,7 @@ namespace PSWebReports
             GetOverallReportInfo(listReportData, ref reportInfo);
 
 
-            string comment = "comment";
-            reportInfo.commentToGoInXml = comment;
+            reportInfo.commentToGoInXml = "comment";
 
 
             MemoryStream memoryStreamForReportXml = null;
@@ -1989,8 +1988,7 @@ namespace PSWebReports
             GetOverallReportInfo(listReportData, ref reportInfo);
 
 
-            string comment = "comment";
-            reportInfo.commentToGoInXml = comment;
+            reportInfo.commentToGoInXml = "comment";
 
 
             DataSet dataSet = null;
@@ -2064,8 +2062,7 @@ namespace PSWebReports
             GetOverallReportInfo(listReportData, ref reportInfo);
 
 
-            string comment = "comment";
-            reportInfo.commentToGoInXml = comment;
+            reportInfo.commentToGoInXml = "comment";
 
 
             DataSet dataSet = CreateTopBottomDataSet(reportInfo, reportGenArgs);
@@ -2165,8 +2162,7 @@ namespace PSWebReports
             GetOverallReportInfo(listReportData, ref reportInfo);
 
 
-            string comment = "comment";
-            reportInfo.commentToGoInXml = comment;
+            reportInfo.commentToGoInXml = "comment";
 
 
             DataSet dataSet = CreateHomePageDataSet(reportInfo, top5reportInfo, bottom5reportInfo, reportGenArgs);
