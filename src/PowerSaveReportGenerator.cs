@@ -4274,11 +4274,11 @@ namespace PSWebReports
         private void GetOverallReportInfo_V2(List<ReportData> listReportData, ref OverallReportInfo overallReportInfo)
         {
 
-            Dictionary<string, PolicyData> powerPlanReports = new Dictionary<string, PolicyData>();
+            Dictionary<string, PolicyData> policyReports = new Dictionary<string, PolicyData>();
             Dictionary<string, ECPReportData> ecpReports = new Dictionary<string, ECPReportData>();
             Dictionary<string, CustomGroupData> customGroupReports = new Dictionary<string, CustomGroupData>();
             string ecp = "";
-            string powerPlan = "";
+            string policy = "";
             overallReportInfo.Reports = new List<ReportData>();
 
             DateTime timeWindowEnd = overallReportInfo.timeWindowEnd;
@@ -4287,7 +4287,7 @@ namespace PSWebReports
             foreach (ReportData report in listReportData)
             {
                 ecp = report.ServerId + "_" + report.ECPName;
-                powerPlan = report.ServerId + "_" + report.PolicyName;
+                policy = report.ServerId + "_" + report.PolicyName;
 
                 if (timeWindowEnd > report.firstEventDateTime)
                 {
@@ -4317,12 +4317,12 @@ namespace PSWebReports
                     ecpReports.Add(ecp, data);
                 }
 
-                if (powerPlanReports.ContainsKey(powerPlan))
+                if (policyReports.ContainsKey(policy))
                 {
-                    powerPlanReports[powerPlan].wksCount += 1;
-                    powerPlanReports[powerPlan].totalEnergyConsumed += double.Parse(report.energyConsumedInKWHUnits.ToString("F2"));
-                    powerPlanReports[powerPlan].totalEnergySaved += double.Parse(report.energySavedInKWHUnits.ToString("F2"));
-                    powerPlanReports[powerPlan].totalSavings += double.Parse(report.savingsInMoneyUnits.ToString("F2"));
+                    policyReports[policy].wksCount += 1;
+                    policyReports[policy].totalEnergyConsumed += double.Parse(report.energyConsumedInKWHUnits.ToString("F2"));
+                    policyReports[policy].totalEnergySaved += double.Parse(report.energySavedInKWHUnits.ToString("F2"));
+                    policyReports[policy].totalSavings += double.Parse(report.savingsInMoneyUnits.ToString("F2"));
                 }
                 else
                 {
@@ -4332,14 +4332,14 @@ namespace PSWebReports
                     data.totalEnergyConsumed = double.Parse(report.energyConsumedInKWHUnits.ToString("F2"));
                     data.totalEnergySaved = double.Parse(report.energySavedInKWHUnits.ToString("F2"));
                     data.totalSavings = double.Parse(report.savingsInMoneyUnits.ToString("F2"));
-                    powerPlanReports.Add(powerPlan, data);
+                    policyReports.Add(policy, data);
                 }
 
                 overallReportInfo.Reports.Add(report);
             }
 
             overallReportInfo.ECPReports = ecpReports;
-            overallReportInfo.PolicyReports = powerPlanReports;
+            overallReportInfo.PolicyReports = policyReports;
             overallReportInfo.CustomGroupReports = customGroupReports;
         }
 
