@@ -127,7 +127,7 @@ namespace PSWebReports
             get
             {
                 //Energy Saved * CO2 per kWh
-                return GetTotalEnergySaved * 0.00068956;
+                return GetTotalEnergySaved * Constants.CO2EquivalentFactor;
             }
         }
 
@@ -135,7 +135,7 @@ namespace PSWebReports
         {
             get
             {
-                return GetTotalEnergySaved * 0.00014702771855010658;
+                return GetTotalEnergySaved * Constants.PlantingEquivalentFactor;
             }
         }
 
@@ -143,7 +143,7 @@ namespace PSWebReports
         {
             get
             {
-                return GetTotalEnergySaved * 0.0016036279069767442;
+                return GetTotalEnergySaved * Constants.OilOfBarrelsEquivalentFactor;
             }
         }
 
@@ -151,7 +151,7 @@ namespace PSWebReports
         {
             get
             {
-                return GetTotalEnergySaved * 0.0001352078431372549;
+                return GetTotalEnergySaved * Constants.CarsOffTheRoadEquivalentFactor;
             }
         }
 
